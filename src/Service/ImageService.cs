@@ -1,0 +1,146 @@
+using System;
+using System.Text;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using Grafix;
+using XmlParsing;
+
+namespace Service {
+	public sealed class ImageService : ServiceStrategy
+	{
+		private Canvas _canvas;
+				
+		private string ReceiveFromClient()
+		{
+			Socket clientSocket = GetSocket();
+			byte[] bytesReceived = null;
+			string xml = null;
+			string status = string.Empty;
+			try {
+				if (clientSocket.Poll(10000000,SelectMode.SelectRead)){
+					bytesReceived = new byte[clientSocket.Available];
+					clientSocket.Receive(bytesReceived);			
+					UTF8Encoding utf8 = new UTF8Encoding();
+					xml = utf8.GetString(bytesReceived);				
+					status = xml;
+				} else status = null;
+				
+			} catch(SocketException) {
+				return null;
+			}
+			return status;
+		}
+				
+		private bool SendXmlPlistToClient(int width, int height, string error)
+		{
+			XmlPlistWriter plist = new XmlPlistWriter();
+			byte[] data = null;
+			Socket clientSocket = GetSocket();
+			try {					
+				plist.WriteStartPlist();
+				plist.WriteStartDict();
+				plist.WritePair("WIDTH",width.ToString());
+				plist.WritePair("HEIGHT",height.ToString());
+				plist.WritePair("ERROR",error);
+				uint size = (uint)(width * height * 4);
+				plist.WritePair("DATASIZE",size.ToString());
+				if(error == string.Empty){
+					plist.WritePair("STATUS","Success");
+				} else {
+					plist.WritePair("STATUS","Failure");
+				}
+				plist.WritePair("AGENTID","WinXP");
+				plist.WriteEndDict();
+				plist.WriteEndPlist();
+				data = plist.GetBytes();
+				int hold = (int)GrafixTxt.htonl((uint)data.Length);
+				byte[] headbits = BitConverter.GetBytes(hold);
+				try {
+					clientSocket.Send(headbits, 4, SocketFlags.None);
+					clientSocket.Send(data,data.Length,SocketFlags.None);
+				} catch(SocketException) {
+					return false;
+				}
+			} catch(SocketException){
+				return false;
+			}
+			return true;
+		}
+		
+		private unsafe bool SendImageBytesToClient(int* pBytes, int width, int height)
+		{
+			byte[] data;
+			int size;
+			Socket clientSocket = GetSocket();
+			size = width * height * 4;
+			data = new byte[size];
+			try {
+				if(pBytes != null) {
+					IntPtr p = new IntPtr(pBytes);
+					System.Runtime.InteropServices.Marshal.Copy(p,data,0,size);
+					clientSocket.Send(data,data.Length,SocketFlags.None);
+					GrafixTxt.delete(pBytes);
+				}								
+			} catch(SocketException) {
+				return false;
+			}   
+			return true;
+		}
+				
+		protected override sealed void SetSocketOptions()
+		{
+			Socket clientSocket = GetSocket();
+			clientSocket.ReceiveTimeout = 2000;
+			clientSocket.LingerState = new LingerOption(true,10);
+			clientSocket.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.DontLinger,false);
+		}
+
+		protected override sealed unsafe void RunService()
+		{			
+			GrafixTxtImage image = null;
+			string error = string.Empty;
+			int w,h;
+			w = 0;
+			h = 0;
+			int* bits = null;
+			string xml = ReceiveFromClient();
+			if(xml != null){
+				XmlPlistReader plist = new XmlPlistReader(xml);
+				if(plist.Read()){
+					string text = plist.GetText();
+					TextAttr txt = plist.GetAttributes();					
+					try {
+						image = new GrafixTxtImage(text,txt);
+						_canvas.Clear();
+						_canvas.DrawImage(image,1,1);
+						w = image.GetWidth();
+						h = image.GetHeight();
+						bits = _canvas.GetBits(0,0,image.GetWidth(),image.GetHeight());
+					}catch (ArgumentException ae){
+						error = ae.Message;
+					}
+				} else error = "XML Plist Error: Dictionary not found";
+			} else error = "Socket Error: No Text Attributes Read";
+			if(SendXmlPlistToClient(w,h,error)){
+				if(error == string.Empty){
+					SendImageBytesToClient(bits,w,h);
+				}
+			}
+		}		
+		
+		/// <summary>
+		/// Call base Dispose [essential]
+		/// </summary>
+		protected override sealed void Dispose(bool b)
+		{
+			if(b)
+			{
+				base.Dispose(true);
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}				
+	}
+}
