@@ -9,6 +9,11 @@ namespace Service {
 	public sealed class ImageService : ServiceStrategy
 	{
 		private Canvas _canvas;
+
+		public ImageService()
+		{
+			_canvas = new Canvas();
+		}
 				
 		private string ReceiveFromClient()
 		{
@@ -91,8 +96,10 @@ namespace Service {
 		{
 			Socket clientSocket = GetSocket();
 			clientSocket.ReceiveTimeout = 2000;
-			clientSocket.LingerState = new LingerOption(true,10);
+			// Linger is set last: Mono makes DontLinger false a zero-second linger, which resets
+			// the connection on Close and loses the reply.
 			clientSocket.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.DontLinger,false);
+			clientSocket.LingerState = new LingerOption(true,10);
 		}
 
 		protected override sealed unsafe void RunService()
