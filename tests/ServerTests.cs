@@ -8,13 +8,12 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
-using Service;
 using TCP;
 
 namespace EggplantTIS.Tests
 {
 	/// <summary>
-	/// The form and the server, joined as Program.Main joins them. One Form1 per process:
+	/// The form and the server, started as Program.Main starts them. One Form1 per process:
 	/// a second one is refused by the single-instance check.
 	/// </summary>
 	public class ServerFixture
@@ -24,12 +23,7 @@ namespace EggplantTIS.Tests
 
 		public ServerFixture()
 		{
-			Server.DeclareService(new ImageService());
-			Server.RunEvent += Form.UpdateStatus;
-			Server.StopEvent += Form.UpdateStatus;
-			Form.PortChangeEvent += Server.ResetPort;
-			Form.ExitEvent += Server.Shutdown;
-			Server.Run();
+			Program.Start(Form, Server);
 		}
 	}
 

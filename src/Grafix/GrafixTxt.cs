@@ -23,12 +23,10 @@ namespace Grafix {
 		{
 			BitmapData data = bitmap.LockBits(r, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 			try {
-				int* bits = (int*)Marshal.AllocHGlobal(r.Width * r.Height * 4);
+				int rowBytes = r.Width * 4;
+				int* bits = (int*)Marshal.AllocHGlobal(rowBytes * r.Height);
 				for(int row = 0; row < r.Height; row++){
-					int* src = (int*)((byte*)data.Scan0 + row * data.Stride);
-					for(int col = 0; col < r.Width; col++){
-						bits[row * r.Width + col] = src[col];
-					}
+					Buffer.MemoryCopy((byte*)data.Scan0 + row * data.Stride, bits + row * r.Width, rowBytes, rowBytes);
 				}
 				return bits;
 			} finally {
