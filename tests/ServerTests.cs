@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -43,8 +44,11 @@ namespace EggplantTIS.Tests
 			using(TcpClient client = new TcpClient("127.0.0.1", port))
 			{
 				NetworkStream stream = client.GetStream();
+				// In two pieces, as a request larger than one packet comes.
 				byte[] request = System.Text.Encoding.UTF8.GetBytes(xml);
-				stream.Write(request, 0, request.Length);
+				stream.Write(request, 0, request.Length / 2);
+				System.Threading.Thread.Sleep(100);
+				stream.Write(request, request.Length / 2, request.Length - request.Length / 2);
 				BinaryReader reader = new BinaryReader(stream);
 				int length = IPAddress.NetworkToHostOrder(reader.ReadInt32());
 				XmlDocument doc = new XmlDocument();
@@ -67,7 +71,7 @@ namespace EggplantTIS.Tests
 			try
 			{
 				byte[] pixels;
-				return Request(port, "<plist/>", out pixels)["STATUS"] == "Failure";
+				return Request(port, "<plist></plist>", out pixels)["STATUS"] == "Failure";
 			}
 			catch(SocketException)
 			{
@@ -124,6 +128,15 @@ namespace EggplantTIS.Tests
 			Assert.True(Serves(5899));
 			Assert.False(Serves(5898));
 			Assert.Equal("5899", ((TextBox)Member("_textBox1")).Text);
+
+			// No port: "Please Enter a Number", closed here by a timer, and the server stays.
+			Timer close = new Timer();
+			close.Tick += delegate { foreach(Form form in Application.OpenForms.Cast<Form>().ToList()) if(form.Modal) form.Close(); };
+			close.Start();
+			((TextBox)Member("_textBox1")).Text = "99999999999";
+			Member("_btnApply_MouseClick", null, null);
+			close.Stop();
+			Assert.True(Serves(5899));
 		}
 
 		[Fact]

@@ -29,10 +29,24 @@ namespace EggplantTIS.Tests
 		public void MalformedValuesAreNotTaken()
 		{
 			XmlPlistReader plist = new XmlPlistReader("<plist version=\"1.0\"><dict><key>TEXT</key><string>x</string>"
-				+ "<key>TEXTSIZE</key><string>big</string><key>TEXTCOLOR</key><string>FF0000</string></dict></plist>");
+				+ "<key>TEXTSIZE</key><string>big</string><key>TEXTCOLOR</key><string>FF0000</string>"
+				+ "<key>TEXTBACKGROUNDCOLOR</key><string>#GGHHII</string></dict></plist>");
 			Assert.True(plist.Read());
 			Assert.Equal(0f, plist.GetAttributes()._size);
 			Assert.Equal(Color.Black.ToArgb(), ((Color)plist.GetAttributes()._txtColor).ToArgb());
+			Assert.Equal(Color.White.ToArgb(), ((Color)plist.GetAttributes()._bkColor).ToArgb());
+		}
+
+		[Fact]
+		public void WrittenPlistIsOnlyItsBytes()
+		{
+			XmlPlistWriter plist = new XmlPlistWriter();
+			plist.WriteStartPlist();
+			plist.WriteStartDict();
+			plist.WritePair("STATUS", "Success");
+			plist.WriteEndDict();
+			plist.WriteEndPlist();
+			Assert.EndsWith("</plist>", System.Text.Encoding.UTF8.GetString(plist.GetBytes()), System.StringComparison.Ordinal);
 		}
 
 		[Fact]

@@ -219,13 +219,15 @@ namespace EggplantTIS
 				// Validate the text field contents
 				try
 				{
-					// Only FormatException is caught; text too large for an int, such as
-					// "99999999999", throws OverflowException and is not handled here. Range of
-					// the port is not checked.
-					int port = Convert.ToInt32(_textBox1.Text);
+					// A number outside the port range, 0 to 65535, throws OverflowException.
+					int port = Convert.ToUInt16(_textBox1.Text);
 					OnPortChangeEvent(new PortChangeEventArgs(port));
 				}
 				catch(System.FormatException)
+				{
+					MessageBox.Show("Please Enter a Number");
+				}
+				catch(System.OverflowException)
 				{
 					MessageBox.Show("Please Enter a Number");
 				}

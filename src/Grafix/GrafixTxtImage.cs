@@ -118,7 +118,10 @@ namespace Grafix
 				_size.Width += 2;
 				_size.Height += 4;
 				
-				grfxInterface.FillRectangle(new SolidBrush(_bkColor), 0, 0, _size.Width, _size.Height);
+				using(SolidBrush brush = new SolidBrush(_bkColor))
+				{
+					grfxInterface.FillRectangle(brush, 0, 0, _size.Width, _size.Height);
+				}
 				TextRenderer.DrawText(grfxInterface, _txt, _font, rect, _txtColor, _bkColor);
 				
 				return true;

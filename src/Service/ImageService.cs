@@ -22,13 +22,17 @@ namespace Service {
 			string xml = null;
 			string status = string.Empty;
 			try {
-				if (clientSocket.Poll(10000000,SelectMode.SelectRead)){
+				// The request may come in several pieces: read until the plist is closed or the client stops.
+				System.IO.MemoryStream request = new System.IO.MemoryStream();
+				while (clientSocket.Poll(10000000,SelectMode.SelectRead)){
 					bytesReceived = new byte[clientSocket.Available];
-					clientSocket.Receive(bytesReceived);			
+					if(clientSocket.Receive(bytesReceived) == 0) break;
+					request.Write(bytesReceived,0,bytesReceived.Length);
 					UTF8Encoding utf8 = new UTF8Encoding();
-					xml = utf8.GetString(bytesReceived);				
-					status = xml;
-				} else status = null;
+					xml = utf8.GetString(request.ToArray());
+					if(xml.Contains("</plist>")) break;
+				}
+				status = xml;
 				
 			} catch(SocketException) {
 				return null;
@@ -83,8 +87,8 @@ namespace Service {
 				if(pBytes != null) {
 					IntPtr p = new IntPtr(pBytes);
 					System.Runtime.InteropServices.Marshal.Copy(p,data,0,size);
-					clientSocket.Send(data,data.Length,SocketFlags.None);
 					GrafixTxt.delete(pBytes);
+					clientSocket.Send(data,data.Length,SocketFlags.None);
 				}								
 			} catch(SocketException) {
 				return false;
@@ -125,6 +129,8 @@ namespace Service {
 						bits = _canvas.GetBits(0,0,image.GetWidth(),image.GetHeight());
 					}catch (ArgumentException ae){
 						error = ae.Message;
+					} finally {
+						if(image != null) image.Dispose();
 					}
 				} else error = "XML Plist Error: Dictionary not found";
 			} else error = "Socket Error: No Text Attributes Read";
@@ -132,7 +138,7 @@ namespace Service {
 				if(error == string.Empty){
 					SendImageBytesToClient(bits,w,h);
 				}
-			}
+			} else if(bits != null) GrafixTxt.delete(bits);
 		}		
 		
 		/// <summary>

@@ -17,7 +17,7 @@ namespace SingleInstance
 		protected static extern bool SetForegroundWindow(IntPtr hWnd);
 		[DllImport("USER32.DLL", EntryPoint = "BroadcastSystemMessageA", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 		protected static extern int BroadcastSystemMessage(int dwFlags, ref int pdwRecipients, int uiMessage, int wParam, int lParam);
-		[DllImport("USER32.DLL", EntryPoint = "RegisterWindowMessageA", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]		
+		[DllImport("USER32.DLL", EntryPoint = "RegisterWindowMessageA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true, CallingConvention = CallingConvention.StdCall)]		
 		protected static extern int RegisterWindowMessageW(string  pString);
 		[DllImport("USER32.DLL", EntryPoint = "SendMessageA", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]	
 		protected static extern int SendMessage(uint hwnd, int Msg, int wParam, int lParam);

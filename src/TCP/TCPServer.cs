@@ -112,9 +112,9 @@ namespace TCP {
 				err = e;
 				if(err.ErrorCode == (int)SocketError.AddressAlreadyInUse) {
 					MessageBox.Show(string.Format("Port {0} in use.  Please choose a different port",_port),"Server Error");			
-					FireEventRun(new PortChangeEventArgs (_port, false));
-					return;
 				}
+				FireEventRun(new PortChangeEventArgs (_port, false));
+				return;
 			}
 		}
 		/// <summary>

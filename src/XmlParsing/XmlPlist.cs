@@ -75,7 +75,7 @@ namespace XmlParsing {
 						if(key == "TEXT"){
 							_text = HttpUtility.HtmlDecode(val);
 						} else if (key == "TEXTFONT") {
-							_txtAttr._font = val;
+							_txtAttr._font = HttpUtility.HtmlDecode(val);
 						} else if (key == "TEXTSIZE") {
 							try {
 								_txtAttr._size = Convert.ToSingle(val);
@@ -96,11 +96,19 @@ namespace XmlParsing {
 							}
 						} else if (key == "TEXTCOLOR"){
 							if(val.Length == 7){
-								_txtAttr._txtColor = StringToColor(val.Substring(1,6));
+								try {
+									_txtAttr._txtColor = StringToColor(val.Substring(1,6));
+								}catch (System.FormatException){
+									// not hex: the default colour stays, as for a value of another length
+								}
 							}
 						} else if (key == "TEXTBACKGROUNDCOLOR"){
 							if(val.Length == 7){
-								_txtAttr._bkColor = StringToColor(val.Substring(1,6));
+								try {
+									_txtAttr._bkColor = StringToColor(val.Substring(1,6));
+								}catch (System.FormatException){
+									// not hex: the default colour stays, as for a value of another length
+								}
 							}
 						}
 					} else {
@@ -175,7 +183,7 @@ namespace XmlParsing {
 		}
 		
 		public byte[] GetBytes(){
-			return _mem.GetBuffer();
+			return _mem.ToArray();
 		}
 		
 		/// <summary>
