@@ -34,12 +34,17 @@ namespace XmlParsing {
 		private string _text = null;
 		private TextAttr _txtAttr = null;
 
-		private ValueType StringToColor(string hex){
+		// Text that is no hex gives back color unchanged, as a value of another length leaves it.
+		private ValueType StringToColor(string hex, ValueType color){
 			int r, g, b;
 
-			r = int.Parse(hex.Substring(0,2),NumberStyles.AllowHexSpecifier);
-			g = int.Parse(hex.Substring(2,2),NumberStyles.AllowHexSpecifier);
-			b = int.Parse(hex.Substring(4,2),NumberStyles.AllowHexSpecifier);
+			try {
+				r = int.Parse(hex.Substring(0,2),NumberStyles.AllowHexSpecifier);
+				g = int.Parse(hex.Substring(2,2),NumberStyles.AllowHexSpecifier);
+				b = int.Parse(hex.Substring(4,2),NumberStyles.AllowHexSpecifier);
+			}catch (System.FormatException){
+				return color;
+			}
 
 			return (ValueType)Color.FromArgb(r,g,b);
 		}
@@ -96,19 +101,11 @@ namespace XmlParsing {
 							}
 						} else if (key == "TEXTCOLOR"){
 							if(val.Length == 7){
-								try {
-									_txtAttr._txtColor = StringToColor(val.Substring(1,6));
-								}catch (System.FormatException){
-									// not hex: the default colour stays, as for a value of another length
-								}
+								_txtAttr._txtColor = StringToColor(val.Substring(1,6),_txtAttr._txtColor);
 							}
 						} else if (key == "TEXTBACKGROUNDCOLOR"){
 							if(val.Length == 7){
-								try {
-									_txtAttr._bkColor = StringToColor(val.Substring(1,6));
-								}catch (System.FormatException){
-									// not hex: the default colour stays, as for a value of another length
-								}
+								_txtAttr._bkColor = StringToColor(val.Substring(1,6),_txtAttr._bkColor);
 							}
 						}
 					} else {
