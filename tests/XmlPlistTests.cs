@@ -21,8 +21,8 @@ namespace EggplantTIS.Tests
 			Assert.Equal("Serif", attr._font);
 			Assert.Equal(12.5f, attr._size);
 			Assert.Equal(FontStyle.Bold | FontStyle.Underline, attr._style);
-			Assert.Equal(Color.FromArgb(255, 128, 0).ToArgb(), ((Color)attr._txtColor).ToArgb());
-			Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), ((Color)attr._bkColor).ToArgb());
+			Assert.Equal(Color.FromArgb(255, 128, 0).ToArgb(), attr._txtColor.ToArgb());
+			Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), attr._bkColor.ToArgb());
 		}
 
 		[Fact]
@@ -33,8 +33,8 @@ namespace EggplantTIS.Tests
 				+ "<key>TEXTBACKGROUNDCOLOR</key><string>#GGHHII</string></dict></plist>");
 			Assert.True(plist.Read());
 			Assert.Equal(0f, plist.GetAttributes()._size);
-			Assert.Equal(Color.Black.ToArgb(), ((Color)plist.GetAttributes()._txtColor).ToArgb());
-			Assert.Equal(Color.White.ToArgb(), ((Color)plist.GetAttributes()._bkColor).ToArgb());
+			Assert.Equal(Color.Black.ToArgb(), plist.GetAttributes()._txtColor.ToArgb());
+			Assert.Equal(Color.White.ToArgb(), plist.GetAttributes()._bkColor.ToArgb());
 		}
 
 		[Fact]

@@ -19,8 +19,8 @@ namespace Grafix
 			public GrafixTxtImage(string text, XmlParsing.TextAttr properties)
 			{
 				_txt = text;
-				_txtColor = (Color)properties._txtColor;
-				_bkColor = (Color)properties._bkColor;
+				_txtColor = properties._txtColor;
+				_bkColor = properties._bkColor;
 				try
 				{
 					_font = new Font(new FontFamily(properties._font), properties._size, properties._style);

@@ -13,17 +13,15 @@ namespace XmlParsing {
 	public class TextAttr
 	{
 		public System.Drawing.FontStyle _style = FontStyle.Regular;
-		public ValueType _bkColor;
-		public ValueType _txtColor;
+		public Color _bkColor;
+		public Color _txtColor;
 		public float _size = 8;
 		public string _font = "Arial";
 
 		public TextAttr(){
 			_style = FontStyle.Regular;
-			Color w = Color.FromArgb(255,255,255);
-			_bkColor = w;
-			w = Color.FromArgb(0,0,0);
-			_txtColor = w;
+			_bkColor = Color.FromArgb(255,255,255);
+			_txtColor = Color.FromArgb(0,0,0);
 		}
 	}
 
@@ -35,7 +33,7 @@ namespace XmlParsing {
 		private TextAttr _txtAttr = null;
 
 		// Text that is no hex gives back color unchanged, as a value of another length leaves it.
-		private ValueType StringToColor(string hex, ValueType color){
+		private Color StringToColor(string hex, Color color){
 			int r, g, b;
 
 			try {
@@ -46,7 +44,7 @@ namespace XmlParsing {
 				return color;
 			}
 
-			return (ValueType)Color.FromArgb(r,g,b);
+			return Color.FromArgb(r,g,b);
 		}
 		
 		public XmlPlistReader(string xml){
