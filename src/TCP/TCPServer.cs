@@ -20,22 +20,18 @@ namespace TCP {
 		private static ServiceStrategy _service;
 
 		private static int _port;
-		private void StartServiceW()
+		private void AcceptClients()
 		{
 			System.Net.Sockets.Socket client = null;
-			ThreadStart task = null;
 			Thread thread = null;
-			SocketException e = null;
 			try {
 				do{					
 					client = _listener.AcceptSocket();
 					_service.AttachTo(client);
-					task = new ThreadStart(_service.ExecuteService);
-					thread = new Thread(task);
+					thread = new Thread(new ThreadStart(_service.ExecuteService));
 					thread.Start(); 						
 				} while(true);
-			} catch(SocketException se) {
-				e = se;
+			} catch(SocketException e) {
 				if(e.ErrorCode != (int)SocketError.Interrupted) throw;
 			}
 		}		
@@ -53,7 +49,7 @@ namespace TCP {
 		}
 		public TCPServer ()
 		{
-			_port = 5899;
+			_port = _DEFAULT;
 		}
 		public void DeclareService(ServiceStrategy serv)
 		{
@@ -64,9 +60,9 @@ namespace TCP {
 		{
 			_listener.Stop();
 			PortChangeEventArgs pe = new PortChangeEventArgs(_port,false);
-            PortChangeEventHandler lcl_StopEvent = StopEvent;
-            if (lcl_StopEvent != null)
-               lcl_StopEvent(this, pe);
+            PortChangeEventHandler handler = StopEvent;
+            if (handler != null)
+               handler(this, pe);
 
 		}
 
@@ -91,26 +87,24 @@ namespace TCP {
 			
 			_listener.Stop();
 			PortChangeEventArgs pe = new PortChangeEventArgs(_port,false);
-            PortChangeEventHandler lcl_StopEvent = StopEvent;
-            if (lcl_StopEvent != null)
-               lcl_StopEvent(this, pe);
+            PortChangeEventHandler handler = StopEvent;
+            if (handler != null)
+               handler(this, pe);
 
 			Run();
 		}
 
 		public void Run()
 		{			
-			SocketException err = null;
 			Thread thread = null;
 			try {				
 				_listener = new TcpListener(System.Net.IPAddress.Any,_port);
 				_listener.Start(_LIMIT); 
-				thread = new Thread (new ThreadStart(StartServiceW));
+				thread = new Thread (new ThreadStart(AcceptClients));
 				thread.Start();
 				FireEventRun(new PortChangeEventArgs (_port, true));
 			} catch(SocketException e) {
-				err = e;
-				if(err.ErrorCode == (int)SocketError.AddressAlreadyInUse) {
+				if(e.ErrorCode == (int)SocketError.AddressAlreadyInUse) {
 					MessageBox.Show(string.Format("Port {0} in use.  Please choose a different port",_port),"Server Error");			
 				}
 				FireEventRun(new PortChangeEventArgs (_port, false));
