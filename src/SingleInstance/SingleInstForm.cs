@@ -18,7 +18,7 @@ namespace SingleInstance
 		[DllImport("USER32.DLL", EntryPoint = "BroadcastSystemMessageA", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 		protected static extern int BroadcastSystemMessage(int dwFlags, ref int pdwRecipients, int uiMessage, int wParam, int lParam);
 		[DllImport("USER32.DLL", EntryPoint = "RegisterWindowMessageA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true, CallingConvention = CallingConvention.StdCall)]		
-		protected static extern int RegisterWindowMessageW(string  pString);
+		protected static extern int RegisterWindowMessage(string  pString);
 		[DllImport("USER32.DLL", EntryPoint = "SendMessageA", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]	
 		protected static extern int SendMessage(uint hwnd, int Msg, int wParam, int lParam);
 		[DllImport("KERNEL32.DLL", EntryPoint = "GetLastError", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]	
@@ -27,9 +27,8 @@ namespace SingleInstance
 		{
 			string Token = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
 			bool bOnlyInstance = false;
-			Mutex Mtx = new Mutex(true,Token,out bOnlyInstance);
-			_instanceMutex = Mtx;
-			_messageID = RegisterWindowMessageW(Token);
+			_instanceMutex = new Mutex(true,Token,out bOnlyInstance);
+			_messageID = RegisterWindowMessage(Token);
 			if(!bOnlyInstance)
 			{
 				int BSM_APPLICATIONS = 0x0008;
