@@ -27,10 +27,10 @@ namespace Grafix {
 		{
 			if(b)
 			{
-				Object finalizeObject = (object)_size as IDisposable;
+				IDisposable finalizeObject = (object)_size as IDisposable;
 				if(finalizeObject != null)
 				{
-					((IDisposable)finalizeObject).Dispose();
+					finalizeObject.Dispose();
 				}
 			}
 			else

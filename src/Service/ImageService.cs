@@ -20,7 +20,6 @@ namespace Service {
 			Socket clientSocket = GetSocket();
 			byte[] bytesReceived = null;
 			string xml = null;
-			string status = string.Empty;
 			try {
 				// The request may come in several pieces: read until the plist is closed or the client stops.
 				System.IO.MemoryStream request = new System.IO.MemoryStream();
@@ -32,12 +31,11 @@ namespace Service {
 					xml = utf8.GetString(request.ToArray());
 					if(xml.Contains("</plist>")) break;
 				}
-				status = xml;
 				
 			} catch(SocketException) {
 				return null;
 			}
-			return status;
+			return xml;
 		}
 				
 		private bool SendXmlPlistToClient(int width, int height, string error)

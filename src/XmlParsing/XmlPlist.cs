@@ -172,9 +172,9 @@ namespace XmlParsing {
 			_xw.WriteEndElement();
 		}
 
-		public void WritePair(string key, string  @string){
+		public void WritePair(string key, string  value){
 			_xw.WriteElementString("key",key);
-			_xw.WriteElementString("string",@string);	
+			_xw.WriteElementString("string",value);	
 		}
 		
 		public byte[] GetBytes(){
