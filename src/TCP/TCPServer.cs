@@ -60,9 +60,7 @@ namespace TCP {
 		{
 			_listener.Stop();
 			PortChangeEventArgs pe = new PortChangeEventArgs(_port,false);
-            PortChangeEventHandler handler = StopEvent;
-            if (handler != null)
-               handler(this, pe);
+			FireEventStop(pe);
 
 		}
 
@@ -87,9 +85,7 @@ namespace TCP {
 			
 			_listener.Stop();
 			PortChangeEventArgs pe = new PortChangeEventArgs(_port,false);
-            PortChangeEventHandler handler = StopEvent;
-            if (handler != null)
-               handler(this, pe);
+			FireEventStop(pe);
 
 			Run();
 		}
